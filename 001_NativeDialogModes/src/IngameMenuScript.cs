@@ -105,7 +105,7 @@ public class IngameMenuScript : MonoBehaviour {
 		string str;
 		Rect r;
 		switch(uiMode) {
-			case 0:
+			case 0: {
 				
 				
 				GUI.color = mc.disabledUI;
@@ -145,7 +145,7 @@ public class IngameMenuScript : MonoBehaviour {
 				
 				GUI.Label(new Rect(0,0,800,1600), str, mc.bottomAlignment);
 				GUI.color = Color.white;
-				break;
+				} break;
 			
 			case 1:
 				r = mc.ButtonRect(0, false);
