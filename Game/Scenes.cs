@@ -5,7 +5,9 @@ namespace Game {
 	public static partial class Scenes {
 		public static void Register() {
 			Engine.RegisterScene(0, MainMenu);
+			Engine.RegisterScene(1, GameScene);
 			Engine.RegisterScene(4, DebugScreen);
+			RegisterModels();
 		}
 
 		/// <summary>A blank placeholder for art.</summary>

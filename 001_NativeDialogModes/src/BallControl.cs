@@ -83,9 +83,7 @@ public class BallControl : MonoBehaviour {
 	}
 	void PlaySound() {
 	  if (soundEnabled) {
-	    // The upper bound of Random.Range with integers is exclusive, so the last clip in the
-	    // array is never picked.
-	    audioSource[0].clip = audioClips[Random.Range(0, (audioClips.Length - 1))];
+	    audioSource[0].clip = audioClips[Random.Range(0, audioClips.Length)];
 	    audioSource[0].Play();
 	  }
 	}

@@ -28,6 +28,18 @@ public class TakeScreenshot : MonoBehaviour
 		{
 			if (Input.GetKeyDown(KeyCode.T))
 			{
+				RenderTexture renTex = new RenderTexture(width, height, 24);
+				GetComponent<Camera>().targetTexture = renTex;
+				GetComponent<Camera>().Render();
+				Texture2D tex = new Texture2D(width, height, TextureFormat.RGB24, false);
+				RenderTexture.active = renTex;
+				tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
+				RenderTexture.active = null;
+				GetComponent<Camera>().targetTexture = null;
+				Object.Destroy(renTex);
+				int n = 0;
+				while (System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "screenshot" + n + ".png"))) n++;
+				System.IO.File.WriteAllBytes(System.IO.Path.Combine(Application.persistentDataPath, "screenshot" + n + ".png"), tex.EncodeToPNG());
 			}
 		}
 	}

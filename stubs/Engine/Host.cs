@@ -7,9 +7,10 @@ using System.Text.RegularExpressions;
 
 namespace UnityEngine {
 	public static class Host {
-		/// <summary>Runs commands until quit or the end of input.</summary>
+		/// <summary>Runs a first frame, so that the screen shows, then commands until quit or the end of input.</summary>
 		public static void Run(TextReader input, TextWriter output) {
 			string line;
+			Engine.Frame();
 			while ((line = input.ReadLine()) != null && Command(line, output)) { }
 		}
 
