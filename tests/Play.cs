@@ -44,3 +44,25 @@ public abstract class Play : IDisposable {
 		Assert.True(Engine.errors.Count == 0, output.ToString());
 	}
 }
+
+/// <summary>Playing levels: small levels written into the data folder and played as personal levels.</summary>
+public abstract class Level : Play {
+	protected BallControl Ball => GameObject.Find("Player").GetComponent<BallControl>();
+	protected IngameMenuScript Menu => GameObject.Find("Main Camera").GetComponent<IngameMenuScript>();
+	protected WorldController World => GameObject.Find("World").GetComponent<WorldController>();
+
+	protected static (int, int, int, int)[] Floor(int from, int to, int y = 0) =>
+		Enumerable.Range(from, to - from + 1).Select(x => (x, y, 0, 0)).ToArray();
+
+	protected void Write(string name, int timeout, params (int x, int y, int z, int type)[] blocks) =>
+		File.WriteAllText(Path.Combine(data, name + ".xml"), "<World><Background>Stars</Background><Theme>White</Theme><Timeout>" + timeout + "</Timeout><Blocks>" +
+			string.Concat(blocks.Select(b => $"<Block><Position><x>{b.x}</x><y>{b.y}</y><z>{b.z}</z></Position><Type>{b.type}</Type></Block>")) + "</Blocks></World>");
+
+	/// <summary>Opens a level of the data folder from My levels, and waits for the camera's fly-in.</summary>
+	protected void PlayPersonal(string name) {
+		if (Pref("Language") == 0) PickLanguage();
+		Do("tap CREATE", "tap MY LEVELS", "wait 1", "tap " + name, "wait 150");
+	}
+
+	protected void Check(float x, float y, float z) => Assert.Equal(new Vector3(x, y, z).ToString(), Ball.position.ToString());
+}

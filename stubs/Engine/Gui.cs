@@ -141,7 +141,11 @@ namespace UnityEngine {
 			return text;
 		}
 		public static string TextField(Rect r, string text) => Field("field", r, text, text);
+		/// <summary>The scroll position is kept within the content, as the engine does.</summary>
+		internal static Vector2 Clamp(Vector2 scroll, Rect position, float contentWidth, float contentHeight) =>
+			new Vector2(Mathf.Clamp(scroll.x, 0, Math.Max(0, contentWidth - position.width)), Mathf.Clamp(scroll.y, 0, Math.Max(0, contentHeight - position.height)));
 		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, GUIStyle h, GUIStyle v) {
+			scrollPosition = Clamp(scrollPosition, position, viewRect.width, viewRect.height);
 			PushClip(position, scrollPosition);
 			return scrollPosition;
 		}
@@ -251,7 +255,11 @@ namespace UnityEngine {
 		public static Vector2 BeginScrollView(Vector2 pos, params GUILayoutOption[] o) => BeginScrollView(pos, null, null, o);
 		public static Vector2 BeginScrollView(Vector2 pos, GUIStyle h, GUIStyle v, params GUILayoutOption[] o) {
 			BeginGroup("scroll", o);
-			if (!Layout) GUI.PushClip(groupStack.Peek().rect, pos);
+			if (!Layout) {
+				Node n = groupStack.Peek();
+				pos = GUI.Clamp(pos, n.rect, n.rect.width, n.kids.Sum(c => c.natural));
+				GUI.PushClip(n.rect, pos);
+			}
 			return pos;
 		}
 		public static void EndScrollView() { if (!Layout) GUI.PopClip(); EndGroup(); }

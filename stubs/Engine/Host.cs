@@ -15,10 +15,12 @@ namespace UnityEngine {
 		}
 
 		static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Frame(); }
+		/// <summary>One frame with the pointer at x, y; after a release it leaves the screen, as a lifted finger does.</summary>
 		static void Mouse(float x, float y, bool down, int button = 0) {
 			Input.mousePosition = new Vector3(x, Screen.height - y, 0);
 			Input.mouse[button] = down;
 			Engine.Frame();
+			if (!down) Input.mousePosition = new Vector3(-1, -1, 0);
 		}
 		/// <summary>A click: a press in one frame and a release in the next, in screen pixels with the origin top-left.</summary>
 		public static void Click(float x, float y) { Mouse(x, y, true); Mouse(x, y, false); }
