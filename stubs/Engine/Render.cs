@@ -26,7 +26,8 @@ namespace UnityEngine {
 			var raw = new MemoryStream();
 			using (var z = new ZLibStream(raw, CompressionLevel.Fastest, true))
 				for (int row = 0; row < height; row++) z.Write(new byte[1 + width * 3]);
-			var png = new MemoryStream(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+			var png = new MemoryStream();
+			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
 			void Chunk(string type, byte[] data) {
 				byte[] head = BitConverter.GetBytes(System.Buffers.Binary.BinaryPrimitives.ReverseEndianness(data.Length));
 				byte[] body = System.Text.Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
