@@ -27,9 +27,16 @@ namespace Game {
 		/// <summary>An action object's prefab (key, collectable, flag ...): a trigger with its visual children.</summary>
 		static ActionBlockScript ActionPrefab(string name, int objectType, bool destroySelf, params string[] children) {
 			GameObject g = new GameObject(name) { tag = "object" };
-			BoxCollider box = g.AddComponent<BoxCollider>();
-			box.isTrigger = true;
-			box.size = new Vector3(0.8f, 0.8f, 0.8f);
+			if (objectType == 4) {
+				CapsuleCollider cc = g.AddComponent<CapsuleCollider>();
+				cc.isTrigger = true;
+				cc.radius = 0.3f;
+				cc.height = 0.8f;
+			} else {
+				BoxCollider box = g.AddComponent<BoxCollider>();
+				box.isTrigger = true;
+				box.size = new Vector3(0.8f, 0.8f, 0.8f);
+			}
 			ActionBlockScript a = g.AddComponent<ActionBlockScript>();
 			a.objectType = objectType;
 			a.destroySelf = destroySelf;
@@ -41,6 +48,28 @@ namespace Game {
 			a.child = new GameObject[children.Length];
 			for (int i = 0; i < children.Length; i++) a.child[i] = Visual(children[i], g.transform, new Vector3(0, 0.1f * i, 0));
 			return a;
+		}
+
+		/// <summary>An enemy: its avatar moves by its own script only, and an AudioSource sounds the hit.</summary>
+		static GameObject Enemy(ActionBlockScript a) {
+			a.rotateAxis = -1;
+			a.soundClip = null;
+			a.gameObject.AddComponent<AudioSource>().clip = Clip("hit");
+			return a.gameObject;
+		}
+
+		/// <summary>A breakable block with pieces whose renderers are off until it breaks.</summary>
+		static GameObject Breakable() {
+			GameObject g = BlockPrefab("Breakable block", "blockbreakable", null);
+			g.AddComponent<AudioSource>().clip = Clip("crumble");
+			g.AddComponent<BlockScriptAdaptive>();
+			g.AddComponent<BreakableBlockScript>();
+			for (int i = 0; i < 4; i++) {
+				GameObject piece = Visual("Piece", g.transform, new Vector3(i % 2 - 0.5f, 0, i / 2 - 0.5f) * 0.5f);
+				piece.GetComponent<Renderer>().enabled = false;
+				piece.AddComponent<BreakableBlockChild>().enabled = false;
+			}
+			return g;
 		}
 
 		/// <summary>"World" with one prefab per block type (the index is the Type in a level file), and "SkySphere".</summary>
@@ -63,7 +92,22 @@ namespace Game {
 				ActionPrefab("Key", 1, true, "Key").gameObject,
 				ActionPrefab("Collectable", 2, true, "Collectable").gameObject,
 				ActionPrefab("Flag", 3, false, "Pole", "Flag cloth").gameObject,
+				Enemy(ActionPrefab("Walker", 4, false, "Walker body")).AddComponent<EnemyAI1>().gameObject,
+				ActionPrefab("Coin", 5, true, "Coin").gameObject,
+				BlockPrefab("Unthemed block", "blockunthemed", null),
+				Breakable(),
+				BlockPrefab("Ice block", "blockice", null),
+				BlockPrefab("Invisible block", "object", null),
+				ActionPrefab("Rabbit", 6, true, "Rabbit", "Rabbit ears", "Rabbit tail").gameObject,
+				Enemy(ActionPrefab("Hopper", 4, false, "Hopper body")).AddComponent<EnemyAI2>().gameObject,
+				Enemy(ActionPrefab("Corner walker", 4, false, "Corner walker body")).AddComponent<EnemyAI3>().gameObject,
 			};
+			wc.blockObjects[9].AddComponent<InvisibleBlockScript>();
+			foreach (GameObject enemy in wc.blockObjects) {
+				if (enemy.GetComponent<EnemyAI1>() is EnemyAI1 walker) walker.avatar = enemy.GetComponent<ActionBlockScript>().child[0].transform;
+				if (enemy.GetComponent<EnemyAI2>() is EnemyAI2 hopper) { hopper.avatar = enemy.GetComponent<ActionBlockScript>().child[0]; hopper.cc = enemy.GetComponent<CapsuleCollider>(); }
+				if (enemy.GetComponent<EnemyAI3>() is EnemyAI3 corner) { corner.avatar = enemy.GetComponent<ActionBlockScript>().child[0]; corner.cc = enemy.GetComponent<CapsuleCollider>(); }
+			}
 			foreach (GameObject prefab in wc.blockObjects) Engine.Prefab(prefab);
 			Engine.Prefab(particles);
 			Engine.Prefab(sfxHandler);

@@ -64,5 +64,5 @@ public abstract class Level : Play {
 		Do("tap CREATE", "tap MY LEVELS", "wait 1", "tap " + name, "wait 150");
 	}
 
-	protected void Check(float x, float y, float z) => Assert.Equal(new Vector3(x, y, z).ToString(), Ball.position.ToString());
+	protected void Check(float x, float y, float z) => Assert.True(Ball.position == new Vector3(x, y, z), Ball.position.ToString());
 }

@@ -302,9 +302,9 @@ public class ActionBlockScript : MonoBehaviour {
 				// Rabbit
 				case 6:
 				{
-					if (ingameMenuComp.timeLimit != -1)
+					if (ingameMenuComp.timeLimit != 0)
 					{
-						// 30*60 equals 1800; a time limit of -1 means no limit, so no time is
+						// 30*60 equals 1800; a time limit of 0 means no limit, so no time is
 						// added in that case.
 						ingameMenuComp.timeLeft += 30*60; // 1800 frames for every collection of this item, just as an alternative to score or something.
 					}
