@@ -6,6 +6,7 @@ namespace Game {
 		public static void Register() {
 			Engine.RegisterScene(0, MainMenu);
 			Engine.RegisterScene(1, GameScene);
+			Engine.RegisterScene(2, EditorScene);
 			Engine.RegisterScene(4, DebugScreen);
 			RegisterModels();
 		}

@@ -215,6 +215,10 @@ public class WorldController : MonoBehaviour {
 		foreach(GameObject go in gm) {
 			Destroy(go);		
 		}
+		gm = GameObject.FindGameObjectsWithTag("blockbreakable");
+		foreach(GameObject go in gm) {
+			Destroy(go);
+		}
 		gm = GameObject.FindGameObjectsWithTag("blockice");
 		foreach(GameObject go in gm) {
 			Destroy(go);
