@@ -7,6 +7,7 @@ namespace Game {
 			Engine.RegisterScene(0, MainMenu);
 			Engine.RegisterScene(1, GameScene);
 			Engine.RegisterScene(2, EditorScene);
+			Engine.RegisterScene(3, OnlineScene);
 			Engine.RegisterScene(4, DebugScreen);
 			RegisterModels();
 		}

@@ -38,7 +38,7 @@ public abstract class Play : IDisposable {
 	/// <summary>Picks English at the first start, as a new player does.</summary>
 	protected void PickLanguage() => Do("tap English", "wait 2");
 
-	public void Dispose() {
+	public virtual void Dispose() {
 		Engine.Reset();
 		Directory.Delete(data, true);
 		Assert.True(Engine.errors.Count == 0, output.ToString());

@@ -221,6 +221,7 @@ public class OLI : MonoBehaviour {
 					yield return StartCoroutine(ThrowSuccess(lang.strings[92]));
 					PlayerPrefs.SetString("RolanetUsername", inputStrings[0]);
 					PlayerPrefs.SetString("RolanetPassword", SHA1sum(inputStrings[1]));
+					socialdpname = inputStrings[0];
 					EnterOnline();
 				} else {
 					ThrowError(2);

@@ -138,6 +138,7 @@ namespace UnityEngine {
 			int id = script * 100000 + ++controlId;
 			if (Control(kind, r, shown) && enabled && Event.current.raw == EventType.MouseDown) { focus = id; Event.current.Use(); }
 			if (focus == id && typed != null && Event.current.type != EventType.Layout) { text += typed; typed = null; }
+			if (focus == id && Event.current.type == EventType.Repaint && Input.GetKey(KeyCode.Backspace) && text.Length > 0) text = text.Substring(0, text.Length - 1);
 			return text;
 		}
 		public static string TextField(Rect r, string text) => Field("field", r, text, text);
@@ -218,6 +219,7 @@ namespace UnityEngine {
 			if (n.kids.Count == 0) return n.natural;
 			float[] k = n.kids.Select(Measure).ToArray();
 			if (n.kind == "scroll") return 0;
+			if (n.vertical && n.kids.Any(c => c.flex)) n.flex = true;
 			return n.natural = n.vertical ? k.Sum() : k.Max();
 		}
 		static void Place(Node n, Rect r) {

@@ -1,0 +1,139 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using Microsoft.AspNetCore.Builder;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The online scene against the stand-in server, started in this process and reached through http_proxy.</summary>
+public class OnlineTests : Level {
+	readonly WebApplication server = QueryServer.Server.Build(new[] { "--urls", "http://127.0.0.1:0" });
+	readonly string proxy;
+
+	public OnlineTests() {
+		server.StartAsync().Wait();
+		proxy = server.Urls.First();
+		Environment.SetEnvironmentVariable("http_proxy", proxy);
+		PickLanguage();
+	}
+
+	public override void Dispose() {
+		server.StopAsync().Wait();
+		Environment.SetEnvironmentVariable("FB_USER_ID", null);
+		base.Dispose();
+	}
+
+	static string Hash(string s) => new OLI().SHA1sum(s);
+
+	/// <summary>Sends a request to the server as the game does.</summary>
+	string Ask(string mode, params (string, string)[] fields) {
+		var form = new MultipartFormDataContent { { new StringContent(mode), "mode" } };
+		foreach (var (n, v) in fields) form.Add(new StringContent(v), n);
+		if (mode == "uploadmap") {
+			form.Add(new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes("<World><Blocks /></World>")), "mapdata", "mapdata");
+			form.Add(new ByteArrayContent(new Texture2D(320, 240).EncodeToPNG()), "mapthumb", "mapthumb");
+		}
+		using var client = new HttpClient(new HttpClientHandler { UseProxy = false });
+		return client.PostAsync(proxy + "/query.php", form).Result.Content.ReadAsStringAsync().Result;
+	}
+
+	/// <summary>Clicks the nth text field of the screen and types into it.</summary>
+	void Fill(int n, string text) {
+		int[] r = Screen.Split('\n').Where(l => l.StartsWith("field [")).ElementAt(n).Split('[', ']')[1].Split(',').Select(int.Parse).ToArray();
+		Do($"click {r[0] + r[2] / 2} {r[1] + r[3] / 2}", "type " + text);
+	}
+
+	bool Listed(string name) => Screen.Contains(">" + name + "<");
+
+	void SignedIn(string user) {
+		Ask("newaccount", ("username", user), ("password", Hash("secret")));
+		PlayerPrefs.SetString("RolanetUsername", user);
+		PlayerPrefs.SetString("RolanetPassword", Hash("secret"));
+		Do("tap ONLINE", "wait 300");
+		Assert.True(Shows("Logged in as " + user));
+	}
+
+	[Fact]
+	public void TheHandshakeFailsWithTheServerDownAndOkGoesBack() {
+		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:1");
+		Do("tap ONLINE", "wait 3");
+		Assert.Contains("Something went wrong:", Screen);
+		Assert.Contains("Check your connection and try again.", Screen);
+		Do("tap OK", "wait 2");
+		Assert.Equal(0, Application.loadedLevel);
+		Environment.SetEnvironmentVariable("http_proxy", proxy);
+		Do("tap ONLINE", "wait 3");
+		Assert.True(Shows("Create account"));
+	}
+
+	[Fact]
+	public void AccountsAreCheckedCreatedLoggedInRememberedAndLoggedOut() {
+		Do("tap ONLINE", "wait 3", "tap Create account", "wait 1");
+		Assert.True(Shows("Please fill in every field."));
+		Do("tap OK", "wait 1");
+		Fill(0, "ann"); Fill(1, "abc"); Fill(2, "ab");
+		Do("tap Create account", "wait 1");
+		Assert.True(Shows("The passwords do not match."));
+		Do("tap OK", "wait 1");
+		Fill(2, "c");
+		Do("tap Create account", "wait 1");
+		Assert.True(Shows("The password must be at least 5 characters."));
+		Do("tap OK", "wait 1");
+		Fill(1, "de"); Fill(2, "de");
+		Do("tap Create account", "wait 1");
+		Assert.True(Shows("Account created!"));
+		Do("wait 220");
+		Assert.True(Shows("Logged in as ann"), Screen);
+		Assert.True(Shows("Logged in as ann"));
+		Do("tap Log out", "wait 150", "tap Log in", "wait 1", "tap Log in", "wait 1");
+		Assert.True(Shows("Please fill in every field."));
+		Do("tap OK", "wait 1");
+		Fill(0, "ann"); Fill(1, "abcde");
+		Do("tap Log in", "wait 300");
+		Assert.True(Shows("Logged in as ann"));
+		Restart();
+		Do("tap ONLINE", "wait 300");
+		Assert.True(Shows("Logged in as ann"));
+		Do("tap Log out", "wait 150", "tap Log in", "wait 1");
+		Fill(0, "ann"); Fill(1, "wrong");
+		Do("tap Log in", "wait 2");
+		Assert.True(Shows("Wrong username or password."));
+		Assert.Equal("", PlayerPrefs.GetString("RolanetUsername") == "ann" ? "" : "forgotten");
+	}
+
+	[Fact]
+	public void TheFacebookButtonSignsInTheAccountThatSettingsName() {
+		Do("tap ONLINE", "wait 3", "tap Facebook", "wait 2");
+		Assert.True(Shows("No Facebook account is set up on this device."));
+		Environment.SetEnvironmentVariable("FB_USER_ID", "10001");
+		Environment.SetEnvironmentVariable("FB_USER_NAME", "Fay Book");
+		Do("tap OK", "wait 1", "tap Facebook", "wait 300");
+		Assert.True(Shows("Logged in as Fay Book"));
+		Assert.Equal(("10001", "FB"), (PlayerPrefs.GetString("RolanetUsername"), PlayerPrefs.GetString("RolanetPassword")));
+		Ask("uploadmap", ("maptitle", "Fay's"), ("mapdesc", ""), ("username", "10001"));
+		Assert.Contains(",10001,Fay Book,", Ask("listmaps", ("criteria", "newest"), ("start", "0"), ("username", "")));
+	}
+
+	[Fact]
+	public void BrowsingListsTenAPageSearchesAndCountsViews() {
+		for (int i = 1; i <= 11; i++) Ask("uploadmap", ("maptitle", "Map " + i), ("mapdesc", "Level, number " + i), ("username", "bob"));
+		SignedIn("ann");
+		Do("tap Browse levels", "tap Newest", "wait 3");
+		Assert.True(Listed("Map 11") && Listed("Map 6") && !Listed("Map 2") && Screen.Contains(">Level, number 11<"));
+		Do("drag 400 1300 400 300", "wait 60", "drag 400 1300 400 300", "wait 60");
+		Assert.True(Listed("Map 2") && !Listed("Map 1") && Shows("Next"));
+		Do("tap Next", "wait 3");
+		Assert.True(Listed("Map 1") && !Listed("Map 2") && Shows("Previous"));
+		Do("tap Map 1 bob", "wait 2");
+		Assert.Contains(",bob,bob,1,1,0,0,0", Ask("listmaps", ("criteria", "solo.1"), ("start", "0"), ("username", "")));
+		Do("tap Back", "wait 1", "tap Back", "tap Browse levels", "tap Most viewed", "wait 3");
+		Assert.Equal("Map 1", System.Text.RegularExpressions.Regex.Match(Screen, @">(Map \d+)<").Groups[1].Value);
+		Do("tap Back", "tap Browse levels", "tap Search", "tap Search", "wait 1");
+		Assert.True(Shows("Type something to search for."));
+		Do("tap OK");
+		Fill(0, "map 1");
+		Do("tap Search", "wait 3");
+		Assert.True(Listed("Map 1") && Listed("Map 10") && Listed("Map 11") && !Listed("Map 2"));
+	}
+}
