@@ -31,7 +31,7 @@ public class OnlineTests : Level {
 		var form = new MultipartFormDataContent { { new StringContent(mode), "mode" } };
 		foreach (var (n, v) in fields) form.Add(new StringContent(v), n);
 		if (mode == "uploadmap") {
-			form.Add(new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes("<World><Blocks /></World>")), "mapdata", "mapdata");
+			form.Add(new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes("<World><Timeout>0</Timeout><Blocks><Block><Position><x>0</x><y>0</y><z>0</z></Position><Type>0</Type></Block></Blocks></World>")), "mapdata", "mapdata");
 			form.Add(new ByteArrayContent(new Texture2D(320, 240).EncodeToPNG()), "mapthumb", "mapthumb");
 		}
 		using var client = new HttpClient(new HttpClientHandler { UseProxy = false });
@@ -42,6 +42,12 @@ public class OnlineTests : Level {
 	void Fill(int n, string text) {
 		int[] r = Screen.Split('\n').Where(l => l.StartsWith("field [")).ElementAt(n).Split('[', ']')[1].Split(',').Select(int.Parse).ToArray();
 		Do($"click {r[0] + r[2] / 2} {r[1] + r[3] / 2}", "type " + text);
+	}
+
+	/// <summary>Clicks the middle of the first control whose line on the screen contains the text.</summary>
+	void ClickOn(string text) {
+		int[] r = Screen.Split('\n').First(l => l.Contains(text)).Split('[', ']')[1].Split(',').Select(int.Parse).ToArray();
+		Do($"click {r[0] + r[2] / 2} {r[1] + r[3] / 2}");
 	}
 
 	bool Listed(string name) => Screen.Contains(">" + name + "<");
@@ -135,5 +141,72 @@ public class OnlineTests : Level {
 		Fill(0, "map 1");
 		Do("tap Search", "wait 3");
 		Assert.True(Listed("Map 1") && Listed("Map 10") && Listed("Map 11") && !Listed("Map 2"));
+	}
+
+	[Fact]
+	public void DownloadPlayVoteOnceAndRateFromTheGame() {
+		Ask("uploadmap", ("maptitle", "Hill"), ("mapdesc", "Up and over"), ("username", "bob"));
+		SignedIn("ann");
+		Do("tap Browse levels", "tap Newest", "wait 3", "tap Hill bob", "wait 2", "tap Download", "wait 2");
+		Assert.True(File.Exists(Path.Combine(data, "'Hill' by bob.xml")));
+		Do("tap ▲", "wait 3", "tap ▼", "wait 3");
+		Assert.Contains(",bob,bob,1,1,1,1,0", Ask("listmaps", ("criteria", "solo.1"), ("start", "0"), ("username", "")));
+		Assert.Equal("true\n1", Ask("getvotes", ("username", "ann"), ("mapid", "1")));
+		Do("tap Play", "wait 150");
+		Assert.Equal(1, Application.loadedLevel);
+		Assert.Equal("1", World.CurrentWorld.onlineID);
+		Do("tap MENU", "tap RATE", "wait 300");
+		Assert.Equal(3, Application.loadedLevel);
+		Assert.True(Listed("Hill") && Shows("▲"));
+	}
+
+	[Fact]
+	public void UploadASavedLevelThenEditAndDeleteIt() {
+		Write("Tower", 0, (0, 0, 0, 0));
+		File.WriteAllBytes(Path.Combine(data, "Tower.png"), new Texture2D(320, 240).EncodeToPNG());
+		Write("Sketch", 0, (0, 0, 0, 0));
+		SignedIn("ann");
+		Do("tap Upload a level", "wait 1");
+		Assert.DoesNotContain("Sketch", Screen);
+		ClickOn("Tower (");
+		Do("wait 1", "tap Upload", "wait 1");
+		Fill(0, "");
+		Do("key Backspace 10", "tap Upload", "wait 1");
+		Assert.True(Shows("Please fill in every field."));
+		Do("tap OK", "wait 1");
+		Fill(0, "Tower of ann");
+		Fill(1, "Tall, and hard");
+		Do("tap Upload", "wait 300");
+		Assert.True(Shows("Logged in as ann"));
+		Assert.EndsWith("\nmap,Tower of ann,Tall&comma; and hard,ann,ann,1,0,0,0,0\nend", Ask("listmaps", ("criteria", "mine"), ("start", "0"), ("username", "ann")));
+		Do("tap Edit my levels", "tap My uploaded levels", "wait 3", "tap Edit", "wait 1");
+		Fill(0, "");
+		Do("key Backspace 3", "type II", "tap Save changes", "wait 300");
+		Assert.True(Listed("Tower of II"));
+		Do("tap Delete", "wait 1");
+		Assert.True(Shows("Delete Tower of II?"));
+		Do("tap Yes", "wait 300");
+		Assert.EndsWith("true\nend", Ask("listmaps", ("criteria", "mine"), ("start", "0"), ("username", "ann")));
+	}
+
+	[Fact]
+	public void UploadOnlineFromTheEditorAsksAndItsCancelReturnsToTheLevel() {
+		Ask("newaccount", ("username", "ann"), ("password", Hash("secret")));
+		PlayerPrefs.SetString("RolanetUsername", "ann");
+		PlayerPrefs.SetString("RolanetPassword", Hash("secret"));
+		Do("tap CREATE", "tap NEW LEVEL", "wait 2", "tap NEW", "wait 20", "tap Place", "wait 2", "tap MENU", "tap SAVE", "click 400 700", "type mine", "tap SAVE LEVEL", "wait 2");
+		Do("tap UPLOAD ONLINE", "wait 300");
+		Assert.True(Shows("Upload this level online?"));
+		Do("tap Cancel", "wait 2");
+		Assert.Equal(2, Application.loadedLevel);
+		Assert.Equal(2, World.CurrentWorld.blocks.Count);
+	}
+
+	[Fact]
+	public void AdsStayOnWithNoDonationOnRecord() {
+		Assert.Equal(2, Pref("ShowAds"));
+		QueryServer.Server.Data.RecordDonation(SystemInfo.deviceUniqueIdentifier);
+		Restart();
+		Assert.Equal(1, Pref("ShowAds"));
 	}
 }
