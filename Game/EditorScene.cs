@@ -18,7 +18,7 @@ namespace Game {
 			GameObject cam = new GameObject("Main Camera") { tag = "MainCamera" };
 			cam.transform.parent = box.transform;
 			cam.transform.localPosition = new Vector3(0, 3, -5);
-			cam.transform.localRotation = Quaternion.LookRotation(new Vector3(0, -3, 5));
+			cam.transform.localRotation = Quaternion.LookRotation(new Vector3(0, -3, 5), Vector3.up);
 			cam.AddComponent<Camera>();
 			CreatorMenuScript menu = cam.AddComponent<CreatorMenuScript>();
 			menu.mc = cam.AddComponent<MenuCommons>();

@@ -162,7 +162,7 @@ namespace Game {
 			GameObject cam = new GameObject("Main Camera") { tag = "MainCamera" };
 			cam.transform.parent = yAxis.transform;
 			cam.transform.localPosition = new Vector3(-4, 3, 0);
-			cam.transform.localRotation = Quaternion.LookRotation(new Vector3(4, -3, 0));
+			cam.transform.localRotation = Quaternion.LookRotation(new Vector3(4, -3, 0), Vector3.up);
 			cam.AddComponent<Camera>();
 			IngameMenuScript ig = cam.AddComponent<IngameMenuScript>();
 			ig.mc = cam.AddComponent<MenuCommons>();

@@ -10,8 +10,6 @@ using System.Reflection;
 namespace UnityEngine {
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
-	[AttributeUsage(AttributeTargets.Field)]
-	public class SerializeField : Attribute { }
 
 	public class Object {
 		internal bool destroyed;
@@ -143,7 +141,6 @@ namespace UnityEngine {
 		public void Rotate(Vector3 euler) => localRotation = localRotation * Quaternion.Euler(euler);
 		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 		public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-		public int childCount => children.Count;
 	}
 
 	public static class Debug {
@@ -244,7 +241,7 @@ namespace UnityEngine {
 				.Concat(Files(folder).Select(FromFile).Where(o => o != null)).ToArray();
 	}
 
-	public enum KeyCode { None, Space, UpArrow, DownArrow, LeftArrow, RightArrow, T, Return, Escape, Backspace }
+	public enum KeyCode { None, Space, UpArrow, DownArrow, LeftArrow, RightArrow, T, Backspace }
 
 	public static class Input {
 		internal static bool[] mouse = new bool[3], mousePrev = new bool[3];

@@ -174,7 +174,7 @@ namespace UnityEngine {
 					n.OnCopied();
 				} else {
 					n = (Component)Activator.CreateInstance(c.GetType());
-					foreach (FieldInfo f in Fields(c.GetType()).Where(f => f.IsPublic && !f.IsNotSerialized || f.IsDefined(typeof(SerializeField))))
+					foreach (FieldInfo f in Fields(c.GetType()).Where(f => f.IsPublic && !f.IsNotSerialized))
 						f.SetValue(n, f.GetValue(c));
 				}
 				g.Attach(n);

@@ -24,7 +24,7 @@ namespace UnityEngine {
 		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
 	}
 
-	public class GUIStyleState { public Texture2D background; public Color textColor = Color.white; }
+	public class GUIStyleState { public Texture2D background; }
 
 	public class GUIStyle {
 		public TextAnchor alignment;
@@ -32,18 +32,17 @@ namespace UnityEngine {
 		public FontStyle fontStyle;
 		public RectOffset padding = new RectOffset();
 		public GUIStyleState normal = new GUIStyleState();
-		public bool wordWrap, richText = true;
 		public GUIStyle() { }
 		public GUIStyle(GUIStyle other) {
-			alignment = other.alignment; fontSize = other.fontSize; fontStyle = other.fontStyle; wordWrap = other.wordWrap;
+			alignment = other.alignment; fontSize = other.fontSize; fontStyle = other.fontStyle;
 			padding = new RectOffset(other.padding.left, other.padding.right, other.padding.top, other.padding.bottom);
-			normal = new GUIStyleState { background = other.normal.background, textColor = other.normal.textColor };
+			normal = new GUIStyleState { background = other.normal.background };
 		}
 		public static GUIStyle none => new GUIStyle();
 	}
 
 	public class GUISkin : Object {
-		public GUIStyle label = new GUIStyle(), button = new GUIStyle(), textField = new GUIStyle(), textArea = new GUIStyle(), box = new GUIStyle();
+		public GUIStyle label = new GUIStyle(), button = new GUIStyle(), textField = new GUIStyle(), textArea = new GUIStyle();
 		public GUIStyle[] customStyles = new GUIStyle[0];
 	}
 

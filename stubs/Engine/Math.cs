@@ -116,7 +116,6 @@ namespace UnityEngine {
 			float s2 = (float)Math.Sqrt(1 + m22 - m00 - m11) * 2;
 			return new Quaternion((f.x + r.z) / s2, (f.y + u.z) / s2, s2 / 4, (r.y - u.x) / s2);
 		}
-		public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 	}
 
 	/// <summary>Only translation, rotation and scale: what GUI.matrix and the scripts ask of it.</summary>
@@ -127,7 +126,6 @@ namespace UnityEngine {
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) => new Matrix4x4 { t = pos, r = q, s = s };
 		public Vector3 MultiplyVector(Vector3 v) => r * Vector3.Scale(s, v);
 		public Vector3 MultiplyPoint(Vector3 p) => t + MultiplyVector(p);
-		public Vector3 MultiplyPoint3x4(Vector3 p) => MultiplyPoint(p);
 	}
 
 	public static class Mathf {
@@ -136,7 +134,6 @@ namespace UnityEngine {
 		public static int Abs(int f) => Math.Abs(f);
 		public static float Max(float a, float b) => Math.Max(a, b);
 		public static int Max(int a, int b) => Math.Max(a, b);
-		public static float Min(float a, float b) => Math.Min(a, b);
 		public static float Sin(float f) => (float)Math.Sin(f);
 		public static float Sqrt(float f) => (float)Math.Sqrt(f);
 		public static float Pow(float f, float p) => (float)Math.Pow(f, p);

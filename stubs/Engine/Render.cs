@@ -11,7 +11,7 @@ namespace UnityEngine {
 	public class Shader : Object { public static Shader Find(string name) => new Shader { name = name }; }
 
 	public class Texture : Object { public int width, height; }
-	public enum TextureFormat { RGB24, ARGB32 }
+	public enum TextureFormat { RGB24 }
 	public class Texture2D : Texture {
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }

@@ -65,7 +65,7 @@ namespace Boo.Lang.Runtime {
 }
 
 namespace Facebook {
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET }
 }
 
 namespace Facebook.MiniJSON {
