@@ -30,7 +30,7 @@ namespace UnityEngine {
 			Time.time = 0; Time.timeScale = 1;
 			Screen.width = 800; Screen.height = 1600; Screen.orientation = ScreenOrientation.Portrait;
 			Input.keys.Clear(); Input.keysPrev.Clear(); Input.mouse = new bool[3]; Input.mousePrev = new bool[3];
-			GUI.focus = -1; GUI.typed = null; GUI.screen.Clear(); GL.lines.Clear();
+			GUI.focus = -1; GUI.typed = null; GUI.screen.Clear(); GL.lines.Clear(); FB.Logout();
 		}
 
 		public static void RegisterScene(int index, Action builder) => builders[index] = builder;
