@@ -3,7 +3,6 @@ using UnityEngine;
 using Xunit;
 
 public class BlockTests : Level {
-	void Up(int times = 1) { for (int i = 0; i < times; i++) Do("key UpArrow", "wait 30"); }
 	Vector3 At(string name) => GameObject.Find(name).transform.position;
 
 	[Fact]

@@ -6,7 +6,6 @@ using Xunit;
 public class EditorTests : Level {
 	EditorCube Cube => GameObject.Find("EditBox").GetComponent<EditorCube>();
 	CreatorMenuScript Editor => GameObject.Find("Main Camera").GetComponent<CreatorMenuScript>();
-	RetainerScript Retainer => GameObject.Find("Retainer").GetComponent<RetainerScript>();
 	string Ghost => GameObject.Find("Interface").transform.Cast<Transform>().Select(t => t.name).Skip(9).SingleOrDefault();
 	string Outline => Screen.Split('\n').Single(l => l.StartsWith("lines ")).Trim();
 

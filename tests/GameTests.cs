@@ -4,7 +4,6 @@ using UnityEngine;
 using Xunit;
 
 public class GameTests : Level {
-	void Up(int times = 1) { for (int i = 0; i < times; i++) Do("key UpArrow", "wait 30"); }
 
 	[Fact]
 	public void RollingTurningClimbingAndRollingOverAnEdge() {

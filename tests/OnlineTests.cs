@@ -40,13 +40,16 @@ public class OnlineTests : Level {
 
 	/// <summary>Clicks the nth text field of the screen and types into it.</summary>
 	void Fill(int n, string text) {
-		int[] r = Screen.Split('\n').Where(l => l.StartsWith("field [")).ElementAt(n).Split('[', ']')[1].Split(',').Select(int.Parse).ToArray();
-		Do($"click {r[0] + r[2] / 2} {r[1] + r[3] / 2}", "type " + text);
+		ClickLine(Screen.Split('\n').Where(l => l.StartsWith("field [")).ElementAt(n));
+		Do("type " + text);
 	}
 
 	/// <summary>Clicks the middle of the first control whose line on the screen contains the text.</summary>
-	void ClickOn(string text) {
-		int[] r = Screen.Split('\n').First(l => l.Contains(text)).Split('[', ']')[1].Split(',').Select(int.Parse).ToArray();
+	void ClickOn(string text) => ClickLine(Screen.Split('\n').First(l => l.Contains(text)));
+
+	/// <summary>Clicks the middle of the rect that a line of the screen gives.</summary>
+	void ClickLine(string line) {
+		int[] r = line.Split('[', ']')[1].Split(',').Select(int.Parse).ToArray();
 		Do($"click {r[0] + r[2] / 2} {r[1] + r[3] / 2}");
 	}
 

@@ -50,6 +50,10 @@ public abstract class Level : Play {
 	protected BallControl Ball => GameObject.Find("Player").GetComponent<BallControl>();
 	protected IngameMenuScript Menu => GameObject.Find("Main Camera").GetComponent<IngameMenuScript>();
 	protected WorldController World => GameObject.Find("World").GetComponent<WorldController>();
+	protected RetainerScript Retainer => GameObject.Find("Retainer").GetComponent<RetainerScript>();
+
+	/// <summary>Presses Up once and waits for the step to finish, as many times as asked.</summary>
+	protected void Up(int times = 1) { for (int i = 0; i < times; i++) Do("key UpArrow", "wait 30"); }
 
 	protected static (int, int, int, int)[] Floor(int from, int to, int y = 0) =>
 		Enumerable.Range(from, to - from + 1).Select(x => (x, y, 0, 0)).ToArray();

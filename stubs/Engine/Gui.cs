@@ -99,7 +99,8 @@ namespace UnityEngine {
 		static Vector2 Origin => new Vector2(clips.Sum(c => c.offset.x), clips.Sum(c => c.offset.y));
 		static Rect ClipRect => clips[clips.Count - 1].screen;
 		static Rect ToScreen(Rect r) {
-			Vector3 p = matrix.MultiplyPoint(new Vector3(r.x + Origin.x, r.y + Origin.y, 0)), s = matrix.MultiplyVector(new Vector3(r.width, r.height, 0));
+			Vector2 o = Origin;
+			Vector3 p = matrix.MultiplyPoint(new Vector3(r.x + o.x, r.y + o.y, 0)), s = matrix.MultiplyVector(new Vector3(r.width, r.height, 0));
 			return new Rect(p.x, p.y, s.x, s.y);
 		}
 		static Rect Intersect(Rect a, Rect b) {
