@@ -43,8 +43,9 @@ public class EditorTests : Level {
 		Assert.Empty(GameObject.FindGameObjectsWithTag("object"));
 		Transform cam = GameObject.Find("Main Camera").transform;
 		Vector3 before = cam.position;
+		string line = CameraLine;
 		Do("drag 400 600 100 600 30 right");
-		Assert.NotEqual(before, cam.position);
+		Assert.NotEqual(line, CameraLine);
 		Assert.Equal("Axis", cam.parent.name);
 		Do("wait 120");
 		Assert.Equal("EditBox", cam.parent.name);

@@ -68,5 +68,7 @@ public abstract class Level : Play {
 		Do("tap CREATE", "tap MY LEVELS", "wait 1", "tap " + name, "wait 150");
 	}
 
+	protected string CameraLine => Screen.Split('\n').Single(l => l.StartsWith("camera "));
+
 	protected void Check(float x, float y, float z) => Assert.True(Ball.position == new Vector3(x, y, z), Ball.position.ToString());
 }

@@ -216,7 +216,7 @@ public class IngameMenuScript : MonoBehaviour {
 				
 				str = lang.Format(42, score.ToString());
 				
-				str += "\n"+lang.Format(137,(completedPercentage*0.1f).ToString());
+				str += "\n"+lang.Format(137,(completedPercentage*0.1f).ToString("G7"));
 				
 				// A bonus of 1000 applies only when the level has collectables and every one of
 				// them was taken.

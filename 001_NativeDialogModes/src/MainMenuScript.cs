@@ -464,7 +464,7 @@ public class MainMenuScript : MonoBehaviour {
 				// The stats label spans 2.6 button heights, covering the gap where button slot 1
 				// would be.
 				buttonRect.height *= 2.6f;
-				mc.DrawLabelWithShadow(buttonRect, lang.Format(5, modLabel) + "\n\n" + lang.Format(133, PlayerPrefs.GetInt("Level" + PlayerPrefs.GetInt("CurrentLevel") + "Score").ToString()) + "\n" + lang.Format(137, (PlayerPrefs.GetInt("Level" + PlayerPrefs.GetInt("CurrentLevel") + "Completed") * 0.1f).ToString()) + "\n" + lang.Format(138, time + "\n"), mc.skin.label);
+				mc.DrawLabelWithShadow(buttonRect, lang.Format(5, modLabel) + "\n\n" + lang.Format(133, PlayerPrefs.GetInt("Level" + PlayerPrefs.GetInt("CurrentLevel") + "Score").ToString()) + "\n" + lang.Format(137, (PlayerPrefs.GetInt("Level" + PlayerPrefs.GetInt("CurrentLevel") + "Completed") * 0.1f).ToString("G7")) + "\n" + lang.Format(138, time + "\n"), mc.skin.label);
 				
 				if (GUI.Button(mc.ButtonRect(2, true), lang.strings[35].ToUpper()) && buttonStatus) {
 					StartGame();

@@ -113,10 +113,10 @@ namespace UnityEngine {
 		}
 		internal static void PopClip() { if (clips.Count > 1) clips.RemoveAt(clips.Count - 1); }
 
-		/// <summary>Records the control in a Repaint pass; true when the current mouse event falls on it.</summary>
+		/// <summary>Records the control in a Repaint pass unless it is drawn fully transparent; true when the current mouse event falls on it.</summary>
 		static bool Control(string kind, Rect r, string text, Texture tex = null) {
 			Rect s = Intersect(ToScreen(r), ClipRect);
-			if (Event.current.type == EventType.Repaint && s.width > 0 && s.height > 0)
+			if (Event.current.type == EventType.Repaint && s.width > 0 && s.height > 0 && color.a > 0)
 				record.Add(new Drawn { kind = kind, rect = s, text = text ?? tex?.name ?? "" });
 			return (Event.current.type == EventType.MouseDown || Event.current.type == EventType.MouseUp) && s.Contains(mouse);
 		}

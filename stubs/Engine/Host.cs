@@ -55,12 +55,15 @@ namespace UnityEngine {
 
 		public static void Type(string text) { GUI.typed = text; Engine.Frame(); }
 
-		/// <summary>The controls of the last screen, each object whose renderer is on, and the lines drawn.</summary>
+		/// <summary>The controls of the last screen, each object whose renderer is on with its texture, the main camera, the sounds playing and the lines drawn.</summary>
 		public static string Show() {
 			var w = new StringWriter();
 			foreach (Drawn d in GUI.screen) w.WriteLine(d.ToString().Replace("\n", "\\n"));
 			foreach (GameObject g in Engine.scene.Where(g => g.Live && g.GetComponent<Renderer>() is Renderer r && r.enabled))
-				w.WriteLine($"object {g.name} {g.transform.position}");
+				w.WriteLine($"object {g.name} {g.transform.position} {g.GetComponent<Renderer>().sharedMaterial?.mainTexture?.name}".TrimEnd());
+			if (Camera.main is Camera cam) w.WriteLine($"camera {cam.transform.position}");
+			foreach (AudioSource s in Engine.scene.Where(g => g.Live).SelectMany(g => g.GetComponents<AudioSource>()).Where(s => s.isPlaying))
+				w.WriteLine($"sound {s.gameObject.name} {s.clip.name}");
 			foreach (var m in GL.lines.GroupBy(l => l.material?.name)) w.WriteLine($"lines {m.Count()} {m.Key}");
 			return w.ToString();
 		}
