@@ -8,14 +8,20 @@ using Xunit;
 
 /// <summary>The online scene against the stand-in server, started in this process and reached through http_proxy.</summary>
 public class OnlineTests : Level {
-	readonly WebApplication server = QueryServer.Server.Build(new[] { "--urls", "http://127.0.0.1:0" });
-	readonly string proxy;
+	WebApplication server;
+	string proxy;
 
 	public OnlineTests() {
+		StartServer();
+		PickLanguage();
+	}
+
+	/// <summary>Starts the server on its folder in the data folder, as the start script does, and points http_proxy at it.</summary>
+	void StartServer() {
+		server = QueryServer.Server.Build(new[] { "--urls", "http://127.0.0.1:0", "--data", Path.Combine(data, "server") });
 		server.StartAsync().Wait();
 		proxy = server.Urls.First();
 		Environment.SetEnvironmentVariable("http_proxy", proxy);
-		PickLanguage();
 	}
 
 	public override void Dispose() {
@@ -101,6 +107,8 @@ public class OnlineTests : Level {
 		Fill(0, "ann"); Fill(1, "abcde");
 		Do("tap Log in", "wait 300");
 		Assert.True(Shows("Logged in as ann"));
+		server.StopAsync().Wait();
+		StartServer();
 		Restart();
 		Do("tap ONLINE", "wait 300");
 		Assert.True(Shows("Logged in as ann"));
