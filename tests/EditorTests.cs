@@ -60,26 +60,28 @@ public class EditorTests : Level {
 		Assert.True(Shows("Save your work before starting a new level?"));
 		Do("tap CANCEL", "tap NEW", "tap YES", "tap SAVE LEVEL", "wait 1");
 		Assert.Equal(5, Editor.uiMode);
-		Do("click 400 700", "type first", "tap SAVE LEVEL", "wait 2");
+		Do("click 400 700", "type first 5%", "tap SAVE LEVEL", "wait 2");
 		Assert.Equal(1, Editor.uiMode);
-		byte[] png = File.ReadAllBytes(Path.Combine(data, "first.png"));
+		byte[] png = File.ReadAllBytes(Path.Combine(data, "first 5%.png"));
 		Assert.Equal((320, 240), (png[18] << 8 | png[19], png[22] << 8 | png[23]));
-		Assert.Contains("<Type>7</Type>", File.ReadAllText(Path.Combine(data, "first.xml")));
+		Assert.Contains("<Type>7</Type>", File.ReadAllText(Path.Combine(data, "first 5%.xml")));
 		Do("tap NEW", "wait 2");
 		Assert.Equal(0, Editor.uiMode);
 		Assert.Empty(GameObject.FindGameObjectsWithTag("blockbreakable"));
 		Do("tap Place", "wait 2");
-		Save("first");
-		Assert.True(Shows("Overwrite first?"));
+		Save("first 5%");
+		Assert.True(Shows("Overwrite first 5%?"));
 		Do("tap NO", "tap CANCEL", "tap OPEN", "wait 1");
 		Assert.True(Shows("Save your work before opening another level?"));
-		Do("tap NO", "wait 1", "tap first", "wait 2");
+		Do("tap NO", "wait 1", "tap first 5%", "wait 2");
 		Assert.Equal(7, World.CurrentWorld.blocks.Last().Type);
 		Assert.Single(GameObject.FindGameObjectsWithTag("blockbreakable").Where(g => g.transform.parent == null));
-		Do("tap MENU", "tap OPEN", "wait 1", "drag 600 100 300 100", "wait 20", "tap X", "wait 1");
-		Assert.True(Shows("Delete first?"));
+		Do("tap MENU", "tap OPEN", "wait 1", "drag 600 600 300 600 400", "drag 300 600 500 600 400", "wait 20");
+		Assert.DoesNotContain(Screen.Split('\n'), l => l.EndsWith("] X"));
+		Do("drag 600 100 300 100", "wait 20", "tap X", "wait 1");
+		Assert.True(Shows("Delete first 5%?"));
 		Do("tap Yes", "wait 1");
-		Assert.False(File.Exists(Path.Combine(data, "first.xml")) || File.Exists(Path.Combine(data, "first.png")));
+		Assert.False(File.Exists(Path.Combine(data, "first 5%.xml")) || File.Exists(Path.Combine(data, "first 5%.png")));
 		Do("tap BACK", "tap QUIT", "wait 1");
 		Assert.True(Shows("Quit to the main menu?"));
 		Do("tap YES", "wait 2");
@@ -126,6 +128,8 @@ public class EditorTests : Level {
 		Save("set");
 		Assert.Contains("<Background>Sunset</Background>", File.ReadAllText(Path.Combine(data, "set.xml")));
 		Assert.Contains("<Timeout>30</Timeout>", File.ReadAllText(Path.Combine(data, "set.xml")));
+		Do("tap MENU", "tap SETTINGS", "tap Time limit", "tap SETTINGS", "tap MENU", "tap QUIT", "wait 1");
+		Assert.True(Shows("Save your work before quitting?"));
 	}
 
 	[Fact]

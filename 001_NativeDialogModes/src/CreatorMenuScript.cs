@@ -137,6 +137,7 @@ public class CreatorMenuScript : MonoBehaviour {
 		Object.Destroy(renTex);
 		
 		File.WriteAllBytes(System.IO.Path.Combine(Application.persistentDataPath, level + ".png"), tex.EncodeToPNG());
+		Object.Destroy(tex);
 		cwc.DisengageWideCam();
 		
 		saved = true;
@@ -414,6 +415,7 @@ public class CreatorMenuScript : MonoBehaviour {
 			}
 			if(GUI.Button(mc.ButtonRect(1, true), lang.strings[31].ToUpper()))
 			{
+				rc.returnToEditor = false;
 				Application.LoadLevel(0);
 			}
 			if(GUI.Button(mc.ButtonRect(2, true), lang.strings[62].ToUpper()))
@@ -506,6 +508,8 @@ public class CreatorMenuScript : MonoBehaviour {
 				{
 					wc.CurrentWorld.timeout += 30;
 				}
+				
+				saved = false;
 			}
 			
 			GUI.EndScrollView();

@@ -36,15 +36,17 @@ public class LanguageServer : MonoBehaviour {
 	/// <summary>
 	/// A placeholder is "%" plus two digits indexing input. For example, "Level %00" with {"5"}
 	/// gives "Level 5". A literal percent is written ";perc;" and is restored only after every
-	/// placeholder is replaced.
+	/// placeholder is replaced. The search goes on after each inserted value, so a "%" in a value stays.
 	/// </summary>
 	public string Format(int id, string[] input){
 		string orig = strings[id];
-		while(orig.IndexOf('%') != -1) {
-			int firstInd = orig.IndexOf('%');
-			int lastInd = orig.IndexOf('%')+3;
+		int searchFrom = 0;
+		while(orig.IndexOf('%', searchFrom) != -1) {
+			int firstInd = orig.IndexOf('%', searchFrom);
+			int lastInd = firstInd+3;
 			int replacementInd = int.Parse(orig.Substring((firstInd+1),2));
 			orig = orig.Substring(0, firstInd)+input[replacementInd]+orig.Substring(lastInd, orig.Length-lastInd);
+			searchFrom = firstInd+input[replacementInd].Length;
 		}
 		orig = orig.Replace(";perc;", "%");
 		return orig;

@@ -84,7 +84,8 @@ public class MenuCommons : MonoBehaviour {
 			if(scrolling) {
 				// x is subtracted the other way round from y so both components share the sign of
 				// the scrollPos change below.
-				scrollMomentum = new Vector2(lastMousePos.x - Input.mousePosition.x, Input.mousePosition.y - lastMousePos.y);
+				// Divided by aspectRatio, as scrollPos below, so momentum is in virtual units too.
+				scrollMomentum = new Vector2((lastMousePos.x - Input.mousePosition.x)/aspectRatio, (Input.mousePosition.y - lastMousePos.y)/aspectRatio);
 			}
 			
 			lastMousePos = Input.mousePosition;
@@ -140,11 +141,15 @@ public class MenuCommons : MonoBehaviour {
 			} 
 			else {
 			
-				// Once momentum has settled, only y is clamped here.
+				// Once momentum has settled, both axes are clamped here.
 				if(scrollPos.y < 0)
 					scrollPos.y = 0;
 				if(scrollPos.y > maxYScroll)
 					scrollPos.y = maxYScroll;
+				if(scrollPos.x < 0)
+					scrollPos.x = 0;
+				if(scrollPos.x > maxXScroll)
+					scrollPos.x = maxXScroll;
 				
 				scrolling = false;
 			}
@@ -215,10 +220,11 @@ public class MenuCommons : MonoBehaviour {
 	
 	public void GuiEnd(){
 				
-		// Limits are recomputed only on Repaint, from sizes set during that GUI pass.
+		// Limits are recomputed only on Repaint, from sizes set during that GUI pass; content
+		// smaller than the view gives 0.
 		if(Event.current.type == EventType.Repaint){
-			maxXScroll = contentWidth-scrollWidth;
-			maxYScroll = contentHeight-scrollHeight;
+			maxXScroll = Mathf.Max(contentWidth-scrollWidth, 0);
+			maxYScroll = Mathf.Max(contentHeight-scrollHeight, 0);
 		}
 	}
 	

@@ -35,7 +35,8 @@ public class SpinScript : MonoBehaviour {
 			switch(timeOut)
 			{
 			case 0:
-				timeOut = 300;
+				// 301, so that the decrement below leaves 300 for the next tick.
+				timeOut = 301;
 				break;
 			case 100:
 				newRotationRate.x = RandomDirection().x;
