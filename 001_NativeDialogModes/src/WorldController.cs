@@ -50,7 +50,9 @@ public class WorldController : MonoBehaviour {
 	}
 	
 	void Start () {
-		retainerComp = GameObject.Find("Retainer").GetComponent<RetainerScript>();
+		if(GameObject.Find("Retainer") != null) {
+			retainerComp = GameObject.Find("Retainer").GetComponent<RetainerScript>();
+		}
 		
 		if(retainerComp != null){
 			// An empty levelToLoad starts a fresh world.
@@ -227,6 +229,9 @@ public class WorldController : MonoBehaviour {
 		foreach(GameObject go in gm) {
 			Destroy(go);
 		}
+		keyList.Clear();
+		exitList.Clear();
+		collectableLength = 0;
 	
 	}
 	
