@@ -157,8 +157,14 @@ public class OnlineTests : Level {
 	[Fact]
 	public void DownloadPlayVoteOnceAndRateFromTheGame() {
 		Ask("uploadmap", ("maptitle", "Hill"), ("mapdesc", "Up and over"), ("username", "bob"));
+		Ask("uploadmap", ("maptitle", "Gone"), ("mapdesc", ""), ("username", "bob"));
 		SignedIn("ann");
-		Do("tap Browse levels", "tap Newest", "wait 3", "tap Hill bob", "wait 2", "tap Download", "wait 2");
+		Do("tap Browse levels", "tap Newest", "wait 3", "tap Gone bob", "wait 2");
+		Ask("deletemap", ("mapid", "2"));
+		Do("tap Download", "wait 2");
+		Assert.False(File.Exists(Path.Combine(data, "'Gone' by bob.xml")));
+		Assert.True(Shows("Download"));
+		Do("tap Back", "wait 1", "tap Hill bob", "wait 2", "tap Download", "wait 2");
 		Assert.True(File.Exists(Path.Combine(data, "'Hill' by bob.xml")));
 		Do("tap ▲", "wait 3", "tap ▼", "wait 3");
 		Assert.Contains(",bob,bob,1,1,1,1,0", Ask("listmaps", ("criteria", "solo.1"), ("start", "0"), ("username", "")));

@@ -182,8 +182,12 @@ public class OLI : MonoBehaviour {
 		}
 		WWW downloader = new WWW(mapLoc + info.id + ".xml");
 		yield return downloader;
-		byte[] data = downloader.bytes;
-		File.WriteAllBytes(targetPath, data);
+		if(downloader.error == null) {
+			byte[] data = downloader.bytes;
+			File.WriteAllBytes(targetPath, data);
+		} else {
+			print(downloader.error);
+		}
 		downloading = false;
 	}
 
@@ -313,7 +317,11 @@ public class OLI : MonoBehaviour {
 			scroller.ResetScroll();
 			if(retainerComp != null && retainerComp.onlineMode == 2) {
 				retainerComp.onlineMode = 0;
-				ViewMap(4, mapList[0]);
+				if(mapList.Count > 0) {
+					ViewMap(4, mapList[0]);
+				} else {
+					uiMode = 11;
+				}
 			} else {
 				uiMode = 11;
 			}
@@ -918,7 +926,7 @@ public class OLI : MonoBehaviour {
 				#endregion
 		}
 		if(Event.current.type == EventType.Repaint) {
-			scroller.maxYScroll = largest - fmHeight + 10;
+			scroller.maxYScroll = Mathf.Max(largest - fmHeight + 10, 0);
 		}
 	}
 
@@ -1012,7 +1020,6 @@ public class OLI : MonoBehaviour {
 	}
 
 	IEnumerator Open(WWWForm form) {
-		wwwresult.Clear();
 		form.AddField("app", "rolA");
 		form.AddField("version", "lotus-1.3.0");
 		WWW www = new WWW("http://query.example/query.php", form);
@@ -1022,6 +1029,8 @@ public class OLI : MonoBehaviour {
 			www = new WWW("http://query-mirror.example/query.php", form);
 			yield return www;
 		}
+		// Cleared only now that the answer is in, so requests that run at once don't mix their lines.
+		wwwresult.Clear();
 		if(string.IsNullOrEmpty(www.error))
 			wwwresult.AddRange(www.text.Split('\n'));
 		else
