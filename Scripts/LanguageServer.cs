@@ -18,10 +18,10 @@ public class LanguageServer : MonoBehaviour {
 		
 		LanguageServer.Lang import;
 		// With no stored Language, GetInt gives 0, so resource "languages/0" is loaded.
-		string fileName = Resources.Load("languages/" + PlayerPrefs.GetInt("Language")).ToString();
+		string fileContent = Resources.Load("languages/" + PlayerPrefs.GetInt("Language")).ToString();
         
 		XmlSerializer serializer = new XmlSerializer(typeof(LanguageServer.Lang));
-		TextReader textReader = new StringReader(fileName);
+		TextReader textReader = new StringReader(fileContent);
 		import = (LanguageServer.Lang) serializer.Deserialize(textReader);
 		
 		strings = import.import;

@@ -19,7 +19,7 @@ public class OLI : MonoBehaviour {
 	string[] inputStrings = new string[4];
 	string currentMapListCriteria, uploadId;
 	int currentMapListStart;
-	MapButton mapToDelete;
+	MapButton selectedMap;
 	//Skins
 	public Texture2D[] plates;
 	public GUISkin skin;
@@ -159,15 +159,15 @@ public class OLI : MonoBehaviour {
 		WWWForm form = new WWWForm();
 		form.AddField("mode", "getvotes");
 		form.AddField("username", PlayerPrefs.GetString("RolanetUsername"));
-		form.AddField("mapid", mapToDelete.id);
+		form.AddField("mapid", selectedMap.id);
 		yield return StartCoroutine(Open(form));
 		if(wwwresult[0] == "true") {
 			for(int i = 0; i < wwwresult.Count; i++) {
 				print(wwwresult[i]);
 			}
-			mapToDelete.userRating = int.Parse(wwwresult[1]);
+			selectedMap.userRating = int.Parse(wwwresult[1]);
 		} else {
-			mapToDelete.userRating = -2;
+			selectedMap.userRating = -2;
 		}
 	}
 
@@ -253,7 +253,7 @@ public class OLI : MonoBehaviour {
 	}
 
 	IEnumerator ChangeRating(string rating) {
-		mapToDelete.userRating = -1;
+		selectedMap.userRating = -1;
 		yield return StartCoroutine(IncreaseStat(rating));
 		StartCoroutine(GetPersonalVotingStats());
 	}
@@ -334,20 +334,20 @@ public class OLI : MonoBehaviour {
 	IEnumerator Upload() {
 		uiMode = 0;
 		WWWForm form = new WWWForm();
-		if(mapToDelete == null) {
+		if(selectedMap == null) {
 			form.AddField("mode", "uploadmap");
 			form.AddBinaryData("mapdata", File.ReadAllBytes(Application.persistentDataPath + "/" + uploadId + ".xml"));
 			form.AddBinaryData("mapthumb", File.ReadAllBytes(Application.persistentDataPath + "/" + uploadId + ".png"));
 		} else {
 			form.AddField("mode", "editmap");
-			form.AddField("mapid", mapToDelete.id);
+			form.AddField("mapid", selectedMap.id);
 		}
 		form.AddField("maptitle", inputStrings[0]);
 		form.AddField("mapdesc", inputStrings[1]);
 		form.AddField("username", PlayerPrefs.GetString("RolanetUsername"));
 		yield return StartCoroutine(Open(form));
 		if(wwwresult[0] == "true") {
-			if(mapToDelete == null) {
+			if(selectedMap == null) {
 				yield return StartCoroutine(ThrowSuccess(lang.strings[96]));
 				StartCoroutine(GoHome());
 			} else {
@@ -363,7 +363,7 @@ public class OLI : MonoBehaviour {
 		uiMode = 0;
 		WWWForm form = new WWWForm();
 		form.AddField("mode", "deletemap");
-		form.AddField("mapid", mapToDelete.id);
+		form.AddField("mapid", selectedMap.id);
 		yield return StartCoroutine(Open(form));
 		if(wwwresult[0] == "true") {
 			yield return StartCoroutine(ThrowSuccess(lang.strings[98]));
@@ -377,9 +377,9 @@ public class OLI : MonoBehaviour {
 	void ViewMap(int returnAddr, MapButton info) {
 		scroller.ResetScroll();
 		errorReturn = returnAddr;
-		mapToDelete = info;
+		selectedMap = info;
 		uiMode = 13;
-		if(File.Exists(Application.persistentDataPath + "/" + GenerateDownloadName(mapToDelete.name, mapToDelete.displayname))) {
+		if(File.Exists(Application.persistentDataPath + "/" + GenerateDownloadName(selectedMap.name, selectedMap.displayname))) {
 			StartCoroutine(GetPersonalVotingStats());
 		}
 		if(info.author != PlayerPrefs.GetString("RolanetUsername")) {
@@ -439,15 +439,15 @@ public class OLI : MonoBehaviour {
 		leftAlign.padding = new RectOffset(padie, padie, padie, padie);
 		switch(uiMode) {
 			case 0:
-				Rect loadIMage;
+				Rect loadImage;
 				if(Screen.width > Screen.height) {
-					loadIMage = new Rect(PW(0.5) - PW(0.04), PH(0.5) - PW(0.04), PW(0.08), PW(0.08));
+					loadImage = new Rect(PW(0.5) - PW(0.04), PH(0.5) - PW(0.04), PW(0.08), PW(0.08));
 				} else {
-					loadIMage = new Rect(PW(0.5) - PH(0.04), PH(0.5) - PH(0.04), PH(0.08), PH(0.08));
+					loadImage = new Rect(PW(0.5) - PH(0.04), PH(0.5) - PH(0.04), PH(0.08), PH(0.08));
 				}
-				GUI.DrawTextureWithTexCoords(loadIMage, plates[1], new Rect(0.0625f * (Mathf.Floor(Time.time * 20f) % 16), 0, 0.0625f, 1));
+				GUI.DrawTextureWithTexCoords(loadImage, plates[1], new Rect(0.0625f * (Mathf.Floor(Time.time * 20f) % 16), 0, 0.0625f, 1));
 				if(loadingProgress != -1) {
-					GUI.Label(new Rect(interfaceRect.x, loadIMage.y + loadIMage.height, interfaceRect.width, (interfaceRect.height - loadIMage.y + loadIMage.height)/2), loadingProgress + "%");
+					GUI.Label(new Rect(interfaceRect.x, loadImage.y + loadImage.height, interfaceRect.width, (interfaceRect.height - loadImage.y + loadImage.height)/2), loadingProgress + "%");
 				}
 				if(loadingTimeout > 450) {
 					GUILayout.BeginArea(interfaceRect);
@@ -670,7 +670,7 @@ public class OLI : MonoBehaviour {
 				GUILayout.FlexibleSpace();
 				if(GUILayout.Button(lang.strings[120])) {
 					if(File.Exists(Application.persistentDataPath + "/" + uploadId + ".png")) {
-						mapToDelete = null;
+						selectedMap = null;
 						inputStrings[0] = uploadId;
 						inputStrings[1] = string.Empty;
 						errorReturn = 7;
@@ -713,13 +713,13 @@ public class OLI : MonoBehaviour {
 				Rect mhhRect = GUILayoutUtility.GetLastRect();
 				fmHeight = (int) mhhRect.height;
 				GUILayout.FlexibleSpace();
-				string color;
-				if(mapToDelete == null) {
-					color = lang.strings[124];
+				string uploadLabel;
+				if(selectedMap == null) {
+					uploadLabel = lang.strings[124];
 				} else {
-					color = lang.strings[125];
+					uploadLabel = lang.strings[125];
 				}
-				if(GUILayout.Button(color)) {
+				if(GUILayout.Button(uploadLabel)) {
 					if(!string.IsNullOrEmpty(inputStrings[0])) {
 						StartCoroutine(Upload());
 					} else {
@@ -776,8 +776,8 @@ public class OLI : MonoBehaviour {
 				GUILayout.BeginArea(interfaceRect);
 				GUILayout.BeginVertical();
 				GUILayout.FlexibleSpace();
-				GUILayout.Box(mapToDelete.thumbnail);
-				GUILayout.Label(lang.Format(40, mapToDelete.name));
+				GUILayout.Box(selectedMap.thumbnail);
+				GUILayout.Label(lang.Format(40, selectedMap.name));
 				GUILayout.BeginHorizontal();
 				if(GUILayout.Button(lang.strings[30])) {
 					StartCoroutine(DeleteMap());
@@ -799,31 +799,31 @@ public class OLI : MonoBehaviour {
 				GUILayout.BeginVertical();
 				//Render top area
 				GUILayout.BeginHorizontal();
-				GUILayout.Box(mapToDelete.thumbnail, GUILayout.MaxWidth(interfaceRect.width * 0.5f), GUILayout.MaxHeight(interfaceRect.width * 0.375f));
+				GUILayout.Box(selectedMap.thumbnail, GUILayout.MaxWidth(interfaceRect.width * 0.5f), GUILayout.MaxHeight(interfaceRect.width * 0.375f));
 				GUILayout.BeginVertical();
-				GUILayout.Label("<size=" + fontSize * 0.7 + ">" + mapToDelete.name + "</size>", leftAlign);
-				GUILayout.Label("<size=" + (fontSize * 0.5) + "><color=#0080ff>" + mapToDelete.displayname + "</color></size>", leftAlign);
+				GUILayout.Label("<size=" + fontSize * 0.7 + ">" + selectedMap.name + "</size>", leftAlign);
+				GUILayout.Label("<size=" + (fontSize * 0.5) + "><color=#0080ff>" + selectedMap.displayname + "</color></size>", leftAlign);
 				GUILayout.EndVertical();
 				GUILayout.EndHorizontal();
-				MapStats(fontSize, mapToDelete.ups, mapToDelete.downs, mapToDelete.views, mapToDelete.downloads);
+				MapStats(fontSize, selectedMap.ups, selectedMap.downs, selectedMap.views, selectedMap.downloads);
 				//Display map information
 				GUILayout.BeginScrollView(scroller.scrollPos, GUIStyle.none, GUIStyle.none);
-				GUILayout.Label("<size=" + (fontSize * 0.5) + ">" + mapToDelete.desc + "</size>", leftAlign);
+				GUILayout.Label("<size=" + (fontSize * 0.5) + ">" + selectedMap.desc + "</size>", leftAlign);
 				Rect getDescSize = GUILayoutUtility.GetLastRect();
 				largest = (int) getDescSize.height;
 				GUILayout.EndScrollView();
 				Rect lgetDescSize = GUILayoutUtility.GetLastRect();
 				fmHeight = (int) lgetDescSize.height;
 				//Decide which button renderer should be shown
-				if(File.Exists(Application.persistentDataPath + "/" + GenerateDownloadName(mapToDelete.name, mapToDelete.displayname))) {
+				if(File.Exists(Application.persistentDataPath + "/" + GenerateDownloadName(selectedMap.name, selectedMap.displayname))) {
 					Color defaultColor = GUI.color;
-					if(mapToDelete.author != PlayerPrefs.GetString("RolanetUsername")) {
+					if(selectedMap.author != PlayerPrefs.GetString("RolanetUsername")) {
 						//Make Upvote/Downvote Button;
 						Color colorup = Color.green;
 						colorup.b = 0;
 						colorup.a = 1;
 						GUILayout.BeginHorizontal();
-						switch(mapToDelete.userRating) {
+						switch(selectedMap.userRating) {
 							case -2:
 							case -1:
 							case 2:
@@ -833,19 +833,19 @@ public class OLI : MonoBehaviour {
 								GUI.color = colorup;
 								break;
 						}
-						if(GUILayout.Button("▲") && mapToDelete.userRating == 0) {
+						if(GUILayout.Button("▲") && selectedMap.userRating == 0) {
 							StartCoroutine(ChangeRating("ups"));
 						}
 						GUI.enabled = true;
 						GUI.color = defaultColor;
-						if(mapToDelete.userRating == -1) {
+						if(selectedMap.userRating == -1) {
 							Rect buttonWaitRect = GUILayoutUtility.GetLastRect();
 							GUI.DrawTextureWithTexCoords(new Rect(buttonWaitRect.x + buttonWaitRect.width * 0.5f - buttonWaitRect.height * 0.5f, buttonWaitRect.y, buttonWaitRect.height, buttonWaitRect.height), plates[1], new Rect(0.0625f * (Mathf.Floor(Time.time * 20f) % 16), 0, 0.0625f, 1));
 						}
 					}
 					if(GUILayout.Button(lang.strings[0])) {
 						if(retainerComp != null) {
-							string mapName = GenerateDownloadName(mapToDelete.name, mapToDelete.displayname);
+							string mapName = GenerateDownloadName(selectedMap.name, selectedMap.displayname);
 							retainerComp.levelToLoad = mapName.Substring(0, mapName.Length - 4);
 							retainerComp.isResource = false;
 							Application.LoadLevel(1);
@@ -853,11 +853,11 @@ public class OLI : MonoBehaviour {
 							print("Retainer service is not running. Please go to the Main Menu and enter Online mode again.");
 						}
 					}
-					if(mapToDelete.author != PlayerPrefs.GetString("RolanetUsername")) {
+					if(selectedMap.author != PlayerPrefs.GetString("RolanetUsername")) {
 						Color colordown = Color.red;
 						colordown.g = 0;
 						colordown.b = 0;
-						switch(mapToDelete.userRating) {
+						switch(selectedMap.userRating) {
 							case -2:
 							case -1:
 							case 1:
@@ -867,12 +867,12 @@ public class OLI : MonoBehaviour {
 								GUI.color = colordown;
 								break;
 						}
-						if(GUILayout.Button("▼") && mapToDelete.userRating == 0) {
+						if(GUILayout.Button("▼") && selectedMap.userRating == 0) {
 							StartCoroutine(ChangeRating("downs"));
 						}
 						GUI.enabled = true;
 						GUI.color = defaultColor;
-						if(mapToDelete.userRating == -1) {
+						if(selectedMap.userRating == -1) {
 							Rect buttonWaitRect = GUILayoutUtility.GetLastRect();
 							GUI.DrawTextureWithTexCoords(new Rect(buttonWaitRect.x + buttonWaitRect.width * 0.5f - buttonWaitRect.height * 0.5f, buttonWaitRect.y, buttonWaitRect.height, buttonWaitRect.height), plates[1], new Rect(0.0625f * (Mathf.Floor(Time.time * 20f) % 16), 0, 0.0625f, 1));
 						}
@@ -883,8 +883,8 @@ public class OLI : MonoBehaviour {
 						GUI.enabled = false;
 					}
 					if(GUILayout.Button(lang.strings[127])) {
-						mapToDelete.userRating = 0;
-						StartCoroutine(DownloadMap(mapToDelete));
+						selectedMap.userRating = 0;
+						StartCoroutine(DownloadMap(selectedMap));
 					}
 					if(downloading) {
 						Rect buttonWaitRect = GUILayoutUtility.GetLastRect();
@@ -949,14 +949,14 @@ public class OLI : MonoBehaviour {
 		if(info.author == PlayerPrefs.GetString("RolanetUsername")) {
 			GUILayout.BeginVertical(GUILayout.Width(interfaceRect.width * 0.2f), GUILayout.MaxHeight(2000f));
 			if(GUILayout.Button("<size=" + fontSize * 0.5 + ">Edit</size>", mybtn) && !scroller.scrolling) {
-				mapToDelete = info;
+				selectedMap = info;
 				inputStrings[0] = info.name;
 				inputStrings[1] = info.desc;
 				errorReturn = uiMode;
 				uiMode = 10;
 			}
 			if(GUILayout.Button("<size=" + fontSize * 0.5 + ">Delete</size>", mybtn) && !scroller.scrolling) {
-				mapToDelete = info;
+				selectedMap = info;
 				errorReturn = uiMode;
 				uiMode = 12;
 			}
@@ -977,7 +977,7 @@ public class OLI : MonoBehaviour {
 		WWWForm form = new WWWForm();
 		form.AddField("mode", "updatestats");
 		form.AddField(stat, "add");
-		form.AddField("mapid", mapToDelete.id);
+		form.AddField("mapid", selectedMap.id);
 		form.AddField("username", PlayerPrefs.GetString("RolanetUsername"));
 		yield return StartCoroutine(Open(form));
 	}

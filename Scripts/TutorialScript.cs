@@ -37,10 +37,10 @@ public class TutorialScript : MonoBehaviour {
 				// to the spot saved while a stage was showing.
 				if (retainerComp.restoreTutorial)
 				{
-					Transform a = ballControl.avatar.transform;
+					Transform avatarTransform = ballControl.avatar.transform;
 					Vector3 restored = ballControl.position = retainerComp.tutorialPos;
 					player.transform.position = restored;
-					a.position = restored;
+					avatarTransform.position = restored;
 					player.transform.rotation = retainerComp.tutorialRot;
 				}
 				// Set after the check, so the first run starts from the level's own start
