@@ -70,8 +70,7 @@ public class ActionBlockScript : MonoBehaviour {
 			{
 				if (ghost == false)
 				{
-				Color objectColor = new Color ();
-				objectColor = Color.white;
+				Color objectColor = Color.white;
 
 				// Channels start dark (0 to 0.25) and one or two are then raised to 0.5 to 0.875,
 				// giving a saturated tint that is never near white or black.

@@ -458,8 +458,7 @@ public class CreatorMenuScript : MonoBehaviour {
 				
 			}
 			
-			string swatch = string.Empty;
-				swatch = wc.CurrentWorld.background;
+			string swatch = wc.CurrentWorld.background;
 			if(mc.OptionsButton(1, lang.strings[69] + "\n\n" + swatch))
 			{
 				// IndexOf gives -1 for an unknown name, so +1 starts at index 0; past the end

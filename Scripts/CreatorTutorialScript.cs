@@ -70,7 +70,7 @@ public class CreatorTutorialScript : MonoBehaviour {
 				{
 					GUILayout.FlexibleSpace();
 				}
-				GUILayout.Label(pages[stage].description, new GUIStyle(menu.mc.skin.label){fontSize = (int)fontSize});
+				GUILayout.Label(pages[stage].description, new GUIStyle(menu.mc.skin.label){fontSize = fontSize});
 				if(pages[stage].graphic != null)
 				{
 					GUILayout.Box(string.Empty, GUIStyle.none, GUILayout.ExpandWidth(true), GUILayout.ExpandHeight(true));
@@ -78,7 +78,7 @@ public class CreatorTutorialScript : MonoBehaviour {
 					// Graphic fills 80% of the free height with width kept to its aspect ratio,
 					// e.g. 400 px free and a 4:3 image gives 320 by 426, centred.
 					int gHeight = (int)(grRect.height * 0.8);
-					int gWidth = (int)(gHeight * ((pages[stage].graphic.width * 1f) / (pages[stage].graphic.height * 1f)));
+					int gWidth = (int)(gHeight * (pages[stage].graphic.width * 1f / pages[stage].graphic.height));
 					GUI.DrawTexture(new Rect(grRect.x + grRect.width / 2 - gWidth / 2, grRect.y + grRect.height / 2 - gHeight / 2, gWidth, gHeight), pages[stage].graphic);
 				}else
 				{

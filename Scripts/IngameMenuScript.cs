@@ -115,12 +115,10 @@ public class IngameMenuScript : MonoBehaviour {
 					ballControl.Disable();
 					uiMode = 1;
 				}
-				Matrix4x4 localMatrix = GUI.matrix;
 				// Map the button rect through the GUI scale matrix so menuButtonRect is in screen
 				// pixels; it is only stored on Repaint events, when the layout is final.
-				Vector2 scaledPoint = localMatrix.MultiplyVector(new Vector2(r.x, r.y));
-				Matrix4x4 localMatrix2 = GUI.matrix;
-				Vector2 scaledPoint2 = localMatrix2.MultiplyVector(new Vector2(r.width, r.height));
+				Vector2 scaledPoint = GUI.matrix.MultiplyVector(new Vector2(r.x, r.y));
+				Vector2 scaledPoint2 = GUI.matrix.MultiplyVector(new Vector2(r.width, r.height));
 				if(Event.current.type == EventType.Repaint) {
 					menuButtonRect = new Rect(scaledPoint.x + mc.guiLeftOffset, scaledPoint.y, scaledPoint2.x, scaledPoint2.y);
 				}

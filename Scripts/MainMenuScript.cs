@@ -65,7 +65,7 @@ public class MainMenuScript : MonoBehaviour {
 	void Update() {
 		logoHeight = 900;
 		// The logo keeps its aspect ratio at a fixed height of 900.
-		logoWidth = (int)(logoHeight * (textures[0].width * 1f / textures[0].height * 1f));
+		logoWidth = (int)(logoHeight * (textures[0].width * 1f / textures[0].height));
 
 		// When the player lets go, the personal level list snaps horizontally to 0 or 100, 10
 		// units per frame. The 100-wide delete column sits past the 800-wide view.
@@ -227,7 +227,7 @@ public class MainMenuScript : MonoBehaviour {
 							GUI.color = mc.disabledUI;
 						}
 						
-						float ratio = 512f / (textures[2].width * 1f);
+						float ratio = 512f / textures[2].width;
 						
 						// Ball skins sit in a 4-column, 2-row atlas: U step is 512 px over the
 						// texture width, V flips because texture coordinates start at the bottom.

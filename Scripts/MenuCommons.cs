@@ -49,7 +49,6 @@ public class MenuCommons : MonoBehaviour {
 	[System.NonSerialized] public Rect topHalf = new Rect(0,0,800,800);
 	
 	void Start () {
-		disabledUI = new Color();
 		disabledUI = Color.white;
 		disabledUI.a = 0.33f;
 		
@@ -93,7 +92,7 @@ public class MenuCommons : MonoBehaviour {
 			// Dividing by aspectRatio turns pixels into virtual units. At 3200 pixels high,
 			// aspectRatio is 2 and a 100-pixel drag moves 50 units.
 			scrollPos.x = ((startScrollPos.x) - (Input.mousePosition.x-startTouchLocation.x)/aspectRatio);				
-			scrollPos.y = ((startScrollPos.y) - (startTouchLocation.y-(float)Input.mousePosition.y)/aspectRatio);
+			scrollPos.y = ((startScrollPos.y) - (startTouchLocation.y-Input.mousePosition.y)/aspectRatio);
 		
 		} else if(string.IsNullOrEmpty(special)){
 			
@@ -176,7 +175,7 @@ public class MenuCommons : MonoBehaviour {
 					
 					// The page rounds toward the fling. Width 400 and scrollPos.x 500 give 1.25,
 					// which becomes page 1 for negative momentum and page 2 otherwise.
-					float v = (scrollPos.x*1f)/(horizontalGraphicWidth*1f);
+					float v = scrollPos.x/horizontalGraphicWidth;
 					
 					int r;
 					
@@ -229,20 +228,17 @@ public class MenuCommons : MonoBehaviour {
 	}
 	
 	public int PW(double input){
-		double result = Screen.width*input;
-		return (int) result;
+		return (int) (Screen.width*input);
 	}
 	
 	public int PH(double input){
-		double result = Screen.height*input;
-		return (int) result;
+		return (int) (Screen.height*input);
 	}
 	
 	public void DrawLabelWithShadow(Rect pos, string input, GUIStyle style){
 		
 		Color backup = GUI.color;
-		Color shadow = new Color();
-		shadow = Color.black;
+		Color shadow = Color.black;
 		shadow.a = .7f*backup.a;
 		
 		GUI.color = shadow;

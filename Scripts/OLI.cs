@@ -116,9 +116,7 @@ public class OLI : MonoBehaviour {
 		form.AddField("username", PlayerPrefs.GetString("RolanetUsername"));
 		form.AddField("password", PlayerPrefs.GetString("RolanetPassword"));
 		form.AddField("language", PlayerPrefs.GetInt("Language"));
-		string platform = "other";
-		platform = "android";
-		form.AddField("platform", platform);
+		form.AddField("platform", "android");
 		if(PlayerPrefs.GetString("RolanetPassword") == "FB") {
 			form.AddField("displayname", socialdpname);
 		} else {
@@ -302,8 +300,8 @@ public class OLI : MonoBehaviour {
 				WWW getThumb = new WWW(mapLoc + newmap.id + ".png");
 				while(!getThumb.isDone) {
 					loadingProgress = Mathf.RoundToInt(100f * (
-                                        (((i - 1) * 1.0f) / (mapCount - 1) * 1.0f) +
-                                        ((getThumb.progress * 1.0f) / (mapCount - 1) * 1.0f)
+                                        ((i - 1) * 1.0f / (mapCount - 1)) +
+                                        (getThumb.progress / (mapCount - 1))
                                     ));
 					yield return null;
 				}
@@ -616,11 +614,9 @@ public class OLI : MonoBehaviour {
 					}
 				}
 				GUILayout.EndVertical();
-				Rect lastGenButton = GUILayoutUtility.GetLastRect();
-				largest = (int) lastGenButton.height;
+				largest = (int) GUILayoutUtility.GetLastRect().height;
 				GUILayout.EndScrollView();
-				Rect fmmhRect = GUILayoutUtility.GetLastRect();
-				fmHeight = (int) fmmhRect.height;
+				fmHeight = (int) GUILayoutUtility.GetLastRect().height;
 				if(GUILayout.Button(lang.strings[7])) {
 					uiMode = 4;
 				}
@@ -707,11 +703,9 @@ public class OLI : MonoBehaviour {
 				GUILayout.Label(lang.strings[123]);
 				GUILayout.BeginScrollView(scroller.scrollPos);
 				inputStrings[1] = GUILayout.TextArea(inputStrings[1]);
-				Rect inputDescRect = GUILayoutUtility.GetLastRect();
-				largest = (int) inputDescRect.height;
+				largest = (int) GUILayoutUtility.GetLastRect().height;
 				GUILayout.EndScrollView();
-				Rect mhhRect = GUILayoutUtility.GetLastRect();
-				fmHeight = (int) mhhRect.height;
+				fmHeight = (int) GUILayoutUtility.GetLastRect().height;
 				GUILayout.FlexibleSpace();
 				string uploadLabel;
 				if(selectedMap == null) {
@@ -759,11 +753,9 @@ public class OLI : MonoBehaviour {
 					}
 				}
 				GUILayout.EndVertical();
-				Rect bottomButton = GUILayoutUtility.GetLastRect();
-				largest = (int) bottomButton.height;
+				largest = (int) GUILayoutUtility.GetLastRect().height;
 				GUILayout.EndScrollView();
-				Rect lbottomButton = GUILayoutUtility.GetLastRect();
-				fmHeight = (int) lbottomButton.height;
+				fmHeight = (int) GUILayoutUtility.GetLastRect().height;
 				if(GUILayout.Button(lang.strings[7])) {
 					uiMode = 4;
 				}
@@ -809,11 +801,9 @@ public class OLI : MonoBehaviour {
 				//Display map information
 				GUILayout.BeginScrollView(scroller.scrollPos, GUIStyle.none, GUIStyle.none);
 				GUILayout.Label("<size=" + (fontSize * 0.5) + ">" + selectedMap.desc + "</size>", leftAlign);
-				Rect getDescSize = GUILayoutUtility.GetLastRect();
-				largest = (int) getDescSize.height;
+				largest = (int) GUILayoutUtility.GetLastRect().height;
 				GUILayout.EndScrollView();
-				Rect lgetDescSize = GUILayoutUtility.GetLastRect();
-				fmHeight = (int) lgetDescSize.height;
+				fmHeight = (int) GUILayoutUtility.GetLastRect().height;
 				//Decide which button renderer should be shown
 				if(File.Exists(Application.persistentDataPath + "/" + GenerateDownloadName(selectedMap.name, selectedMap.displayname))) {
 					Color defaultColor = GUI.color;
@@ -989,13 +979,11 @@ public class OLI : MonoBehaviour {
 
 
 	int PW(double input) {
-		double init = Screen.width * input;
-		return (int)init;
+		return (int)(Screen.width * input);
 	}
 
 	int PH(double input) {
-		double init = Screen.height * input;
-		return (int)init;
+		return (int)(Screen.height * input);
 	}
 
 	IEnumerator ThrowSuccess(string message) {
@@ -1015,8 +1003,7 @@ public class OLI : MonoBehaviour {
 	}
 
 	string CSVDecode(string input) {
-		string output = input.Replace("&comma;", ",").Replace("<br>", "\n");
-		return output;
+		return input.Replace("&comma;", ",").Replace("<br>", "\n");
 	}
 
 	IEnumerator Open(WWWForm form) {

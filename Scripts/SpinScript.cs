@@ -58,7 +58,6 @@ public class SpinScript : MonoBehaviour {
 	Vector3 RandomDirection()
 	{
 		// Each axis lies within ±spinRate degrees per fixed tick.
-		Vector3 targetA = new Vector3(Random.Range(-spinRate,spinRate), Random.Range(-spinRate,spinRate), Random.Range(-spinRate,spinRate));
-		return targetA;
+		return new Vector3(Random.Range(-spinRate,spinRate), Random.Range(-spinRate,spinRate), Random.Range(-spinRate,spinRate));
 	}
 }

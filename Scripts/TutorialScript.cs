@@ -224,11 +224,11 @@ public class TutorialScript : MonoBehaviour {
 			// 1080-high screen and a 400x200 texture give 324 high and 648 wide, centred.
 			gDim.height = (int)(Screen.height*0.3);
 			gDim.width = (int)(gDim.height/((double)gDim.texture.height/gDim.texture.width));
-			gDim.x = Screen.width/2 - (int)(gDim.width/2);
-			gDim.y = Screen.height/2 - (int)(gDim.height/2);
+			gDim.x = Screen.width/2 - gDim.width/2;
+			gDim.y = Screen.height/2 - gDim.height/2;
 			tDim.height = (int)(Screen.height*0.125);
 			tDim.width = (int)(tDim.height/((double)tDim.texture.height/tDim.texture.width));
-			tDim.x = Screen.width/2-(int)(tDim.width/2);
+			tDim.x = Screen.width/2-tDim.width/2;
 			// The caption is 12.5% of screen height, placed 20 px below the picture.
 			tDim.y = gDim.y + gDim.height + 20;
 		}
