@@ -412,7 +412,7 @@ public class OLI : MonoBehaviour {
 		GUI.skin = skin;
 		Rect interfaceRect = new Rect();
 		float fontSize;
-		int largest = 0, fmHeight = 0;
+		int contentHeight = 0, scrollHeight = 0;
 		if(Screen.width > Screen.height) {
 			//Landscape Mode
 			int width = (PH(0.9)/16) * 10;
@@ -614,9 +614,9 @@ public class OLI : MonoBehaviour {
 					}
 				}
 				GUILayout.EndVertical();
-				largest = (int) GUILayoutUtility.GetLastRect().height;
+				contentHeight = (int) GUILayoutUtility.GetLastRect().height;
 				GUILayout.EndScrollView();
-				fmHeight = (int) GUILayoutUtility.GetLastRect().height;
+				scrollHeight = (int) GUILayoutUtility.GetLastRect().height;
 				if(GUILayout.Button(lang.strings[7])) {
 					uiMode = 4;
 				}
@@ -703,9 +703,9 @@ public class OLI : MonoBehaviour {
 				GUILayout.Label(lang.strings[123]);
 				GUILayout.BeginScrollView(scroller.scrollPos);
 				inputStrings[1] = GUILayout.TextArea(inputStrings[1]);
-				largest = (int) GUILayoutUtility.GetLastRect().height;
+				contentHeight = (int) GUILayoutUtility.GetLastRect().height;
 				GUILayout.EndScrollView();
-				fmHeight = (int) GUILayoutUtility.GetLastRect().height;
+				scrollHeight = (int) GUILayoutUtility.GetLastRect().height;
 				GUILayout.FlexibleSpace();
 				string uploadLabel;
 				if(selectedMap == null) {
@@ -753,9 +753,9 @@ public class OLI : MonoBehaviour {
 					}
 				}
 				GUILayout.EndVertical();
-				largest = (int) GUILayoutUtility.GetLastRect().height;
+				contentHeight = (int) GUILayoutUtility.GetLastRect().height;
 				GUILayout.EndScrollView();
-				fmHeight = (int) GUILayoutUtility.GetLastRect().height;
+				scrollHeight = (int) GUILayoutUtility.GetLastRect().height;
 				if(GUILayout.Button(lang.strings[7])) {
 					uiMode = 4;
 				}
@@ -801,9 +801,9 @@ public class OLI : MonoBehaviour {
 				//Display map information
 				GUILayout.BeginScrollView(scroller.scrollPos, GUIStyle.none, GUIStyle.none);
 				GUILayout.Label("<size=" + (fontSize * 0.5) + ">" + selectedMap.desc + "</size>", leftAlign);
-				largest = (int) GUILayoutUtility.GetLastRect().height;
+				contentHeight = (int) GUILayoutUtility.GetLastRect().height;
 				GUILayout.EndScrollView();
-				fmHeight = (int) GUILayoutUtility.GetLastRect().height;
+				scrollHeight = (int) GUILayoutUtility.GetLastRect().height;
 				//Decide which button renderer should be shown
 				if(File.Exists(Application.persistentDataPath + "/" + GenerateDownloadName(selectedMap.name, selectedMap.displayname))) {
 					Color defaultColor = GUI.color;
@@ -916,7 +916,7 @@ public class OLI : MonoBehaviour {
 				#endregion
 		}
 		if(Event.current.type == EventType.Repaint) {
-			scroller.maxYScroll = Mathf.Max(largest - fmHeight + 10, 0);
+			scroller.maxYScroll = Mathf.Max(contentHeight - scrollHeight + 10, 0);
 		}
 	}
 
